@@ -11,7 +11,7 @@ public class GraphTests : Ui.ClosesWindows
     static string pTesterSession(string folder)
     {
         Sessions.Log(folder, "P.LOG", "36000 LINE TOWR A 01 UC.", "36061 L002 T002 B 02 U2.", "36200 L003 T003 C 03 U3.");
-        return Sessions.Prn(folder, "P.PRN", "PTESTER", 20, 36000, 36060, 36120);
+        return Sessions.Prn(folder, "P.PRN", "PTESTER", 20, 36000, 36061, 36120);
     }
 
     static FormGraphics show(string prn)
@@ -44,6 +44,7 @@ public class GraphTests : Ui.ClosesWindows
         // A click on the graph shows the next insulator.
         Ui.Click(graph, "FormGraphics_Click");
         Assert.Equal(1, graph.cbInsul.SelectedIndex);
+        Assert.Equal("2026/12/14  10:01:01  P-Tester ", Ui.Get<string>(graph, "title1"));
         Assert.Equal("Line: L002 Tower: T002 Phase: B Insulator: 02 User code: U2", Ui.Get<string>(graph, "title2"));
         Assert.Equal(Sessions.Forward(1, 0) / 5F, Ui.Get<float[,]>(graph, "data")[0, 0]);
         graph.Close();

@@ -796,6 +796,20 @@ namespace Tester
             return output;
         }
 
+        /// <summary>
+        /// Windows redraws the child controls at once with the form, and bOpacity's paint draws
+        /// the graph that the captures copy. Mono redraws only the form, so the children are
+        /// updated here too.
+        /// </summary>
+        public override void Refresh()
+        {
+            base.Refresh();
+            foreach (Control control in Controls)
+            {
+                control.Update();
+            }
+        }
+
         private void bOpacity_Click(object sender, EventArgs e)
         {
             this.Opacity = this.Opacity == 1 ? 0.5 : 1;
@@ -1022,14 +1036,7 @@ namespace Tester
         /// </summary>
         private string sec2hhmm(int sec)
         {
-            double time1 = (double)sec / 60 / 60;
-            int time2 = (int)Math.Floor(time1);
-            double time3 = time1 - time2;
-            double time4 = time3 * 60;
-            int time5 = (int)Math.Floor(time4);
-            double time6 = time4 - time5;
-            int time7 = (int)Math.Floor(time6 * 60);
-            return String.Format("{0}:{1:D2}:{2:D2}", time2, time5, time7);
+            return String.Format("{0}:{1:D2}:{2:D2}", sec / 3600, sec / 60 % 60, sec % 60);
         }
 
      
