@@ -15,14 +15,21 @@ static class Sessions
 
     public static string Prn(string folder, string name, string device, int points, params int[] tags)
     {
+        int[][] forward = tags.Select((tag, s) => Enumerable.Range(0, points).Select(i => Forward(s, i)).ToArray()).ToArray();
+        int[][] backward = tags.Select((tag, s) => Enumerable.Range(0, points).Select(i => Backward(s, i, points)).ToArray()).ToArray();
+        return Prn(folder, name, device, tags, forward, backward);
+    }
+
+    public static string Prn(string folder, string name, string device, int[] tags, int[][] forward, int[][] backward)
+    {
         var text = new StringBuilder();
         text.AppendFormat("{0,6}             2026/12/14    {1}\r\n\r\n", tags.Length, device);
         for (int s = 0; s < tags.Length; s++)
         {
             text.AppendFormat("{0,6}{1}\r\n\r\n", tags[s], device == "PTESTER" ? "   IR1" : "");
-            for (int i = 0; i < points; i++)
+            for (int i = 0; i < forward[s].Length; i++)
             {
-                text.AppendFormat("{0,6}{1,6}{2,6}\r\n", i + 1, Forward(s, i), Backward(s, i, points));
+                text.AppendFormat("{0,6}{1,6}{2,6}\r\n", i + 1, forward[s][i], backward[s][i]);
             }
             text.Append("\r\n");
         }
