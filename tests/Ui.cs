@@ -28,6 +28,11 @@ public static class Ui
         throw new MissingMemberException(name);
     }
 
+    public static void Set(object owner, string name, object value)
+    {
+        owner.GetType().GetField(name, all).SetValue(owner, value);
+    }
+
     public static object Call(object owner, string method, params object[] args)
     {
         return owner.GetType().GetMethod(method, all).Invoke(owner, args);
@@ -94,7 +99,7 @@ public static class Ui
     /// <summary>A test class whose windows are closed after each test.</summary>
     public class ClosesWindows : IDisposable
     {
-        public void Dispose()
+        public virtual void Dispose()
         {
             foreach (Form f in Application.OpenForms.Cast<Form>().ToArray())
                 f.Dispose();
