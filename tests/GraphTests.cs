@@ -83,6 +83,12 @@ public class GraphTests : Ui.ClosesWindows
         Assert.Equal("Log", Ui.Get<Label>(graph, "lScale").Text);
         graph.Close();
 
+        // Fewer than 12 points are drawn linear, whatever the scale.
+        graph = show(Sessions.Prn(folder, "S.PRN", "PTESTER", 11, 100));
+        Assert.Equal("Linear", Ui.Get<Label>(graph, "lScale").Text);
+        Assert.Equal(FormGraphics.ScaleMode.Log, FormGraphics.yScale);
+        graph.Close();
+
         // A U-Tester stays linear.
         graph = show(Sessions.Prn(folder, "U.PRN", "UTESTER", 20, 100));
         Ui.Click(graph, "logLinMenu_Click");
@@ -108,6 +114,23 @@ public class GraphTests : Ui.ClosesWindows
         float[,] data = Ui.Get<float[,]>(single, "data");
         Assert.Equal(new float[,] { { 2, 4 }, { 6, 8 } }, data);
         Assert.False(Ui.Get<Label>(single, "lInvalid").Visible);
+    }
+
+    [Fact]
+    public void AnEmptiedOrMalformedLogFallsBackToNumberedInsulators()
+    {
+        string folder = Ui.NewFolder();
+        string emptied = Sessions.Write(folder, "E.LOG", "0\r\n");
+        var graph = show(Sessions.Prn(folder, "E.PRN", "PTESTER", 12, 100, 200));
+        Assert.Equal(new[] { "1 of 2", "2 of 2" }, graph.cbInsul.Items.Cast<string>());
+        Assert.False(File.Exists(emptied));
+        Assert.Equal("t = 100 seconds", Ui.Get<string>(graph, "title2"));
+
+        Sessions.Log(folder, "M.LOG", "100 SHORT.");
+        var messages = new List<string>();
+        Ui.Answer(() => graph = show(Sessions.Prn(folder, "M.PRN", "PTESTER", 12, 100, 200)), Ui.Message(messages));
+        Assert.Equal(new[] { "Invalid LOG file format!" }, messages);
+        Assert.Equal(new[] { "1 of 2", "2 of 2" }, graph.cbInsul.Items.Cast<string>());
     }
 
     static void writeRef(string folder, string name, string threshold, int[] values)
