@@ -14,16 +14,15 @@ using Xunit;
 /// </summary>
 public static class Ui
 {
-    const BindingFlags all = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
+    const BindingFlags all = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
 
     public static T Get<T>(object owner, string name)
     {
-        Type type = owner as Type ?? owner.GetType();
-        for (; type != null; type = type.BaseType)
+        for (Type type = owner.GetType(); type != null; type = type.BaseType)
         {
             FieldInfo field = type.GetField(name, all);
             if (field != null)
-                return (T)field.GetValue(owner is Type ? null : owner);
+                return (T)field.GetValue(owner);
         }
         throw new MissingMemberException(name);
     }
