@@ -36,6 +36,15 @@ public class EditIdTests : Ui.ClosesWindows
         Assert.Equal("3", Ui.Get<Label>(editor, "nbIds").Text);
         Assert.Equal(row(grid, 1), row(grid, 2));
 
+        // The editing box of a tower and of a phase takes no more than its column allows.
+        foreach (int[] column in new[] { new[] { 1, 12 }, new[] { 2, 2 } })
+        {
+            grid.CurrentCell = grid.Rows[0].Cells[column[0]];
+            grid.BeginEdit(true);
+            Assert.Equal(column[1], ((TextBox)grid.EditingControl).MaxLength);
+            grid.EndEdit();
+        }
+
         string saved = Path.Combine(Environment.CurrentDirectory, "saved.id");
         Ui.Answer(() => Ui.Click(editor, "bClose_Click"), Ui.File(saved));
         Assert.Equal(saved, Persist.fileIdName);

@@ -133,6 +133,7 @@ namespace Tester
             this.dgId.TabIndex = 4;
             this.dgId.RowsAdded += new System.Windows.Forms.DataGridViewRowsAddedEventHandler(this.dgId_RowsAdded);
             this.dgId.RowsRemoved += new System.Windows.Forms.DataGridViewRowsRemovedEventHandler(this.dgId_RowsRemoved);
+            this.dgId.EditingControlShowing += new System.Windows.Forms.DataGridViewEditingControlShowingEventHandler(this.dgId_EditingControlShowing);
             // 
             // openFileId
             // 
@@ -302,6 +303,14 @@ namespace Tester
         private void dgId_RowsRemoved(object sender, DataGridViewRowsRemovedEventArgs e)
         {
             nbIds.Text = (dgId.Rows.Count -1).ToString();
+        }
+
+        /// <summary>
+        /// The editing box takes its column's MaxInputLength, which Mono does not hand on to it.
+        /// </summary>
+        private void dgId_EditingControlShowing(object sender, DataGridViewEditingControlShowingEventArgs e)
+        {
+            ((TextBox)e.Control).MaxLength = ((DataGridViewTextBoxColumn)dgId.CurrentCell.OwningColumn).MaxInputLength;
         }
 
         private void bCancel_Click(object sender, EventArgs e)
