@@ -22,6 +22,13 @@ public class GraphTests : Ui.ClosesWindows
         return graph;
     }
 
+    /// <summary>The colour of a point of the vertical axis in a copy of the window's pixels.</summary>
+    static Color axis(FormGraphics graph)
+    {
+        Application.DoEvents();
+        return ((Bitmap)Ui.Call(graph, "createFormGraphicsBitmap", graph.CreateGraphics())).GetPixel(50, 100);
+    }
+
     [Fact]
     public void MainWindowGraphsAPTesterSessionWithItsLog()
     {
@@ -40,6 +47,13 @@ public class GraphTests : Ui.ClosesWindows
         Assert.Equal(20, data.GetLength(1));
         Assert.Equal(Sessions.Forward(0, 3) / 5F, data[0, 3]);
         Assert.Equal(Sessions.Backward(0, 3, 20) / 5F, data[1, 3]);
+
+        // A closed popup leaves the graph under it whole.
+        var file = Ui.Get<ToolStripMenuItem>(graph, "closeToolStripMenuItem");
+        file.ShowDropDown();
+        Application.DoEvents();
+        file.HideDropDown();
+        Assert.Equal(Color.DarkBlue.ToArgb(), axis(graph).ToArgb());
 
         // A click on the graph shows the next insulator.
         Ui.Click(graph, "FormGraphics_Click");
@@ -106,6 +120,7 @@ public class GraphTests : Ui.ClosesWindows
             var graph = show(Sessions.Write(folder, "bad.PRN", text));
             Assert.True(Ui.Get<Label>(graph, "lInvalid").Visible);
             Assert.Null(Ui.Get<float[,]>(graph, "data"));
+            Assert.Equal(Color.DarkBlue.ToArgb(), axis(graph).ToArgb());
             graph.Close();
         }
 

@@ -48,17 +48,34 @@ public class PrintTests : Ui.ClosesWindows
         Assert.Equal("LINE TOWR A 01 UC", offered);
         using (Image saved = Image.FromFile(gif))
         {
+            Assert.Equal(graph.ClientSize, saved.Size);
             Assert.True(count(saved, red) > 50);
             Assert.True(count(saved, blue) > 20);
         }
     }
 
+    /// <summary>
+    /// Runs a print of the graph's document onto preview pages; a "Printing" window that the
+    /// document's own controller shows still shows over the graph.
+    /// </summary>
     static PreviewPageInfo[] print(FormGraphics graph, Action run)
     {
         var preview = new PreviewPrintController();
-        Ui.Get<PrintDocument>(graph, "printDoc").PrintController = preview;
+        var document = Ui.Get<PrintDocument>(graph, "printDoc");
+        document.PrintController = document.PrintController is PrintControllerWithStatusDialog ? new PrintControllerWithStatusDialog(preview) : (PrintController)preview;
         run();
         return preview.GetPreviewPageInfo();
+    }
+
+    static int differ(Image a, Image b)
+    {
+        Bitmap first = new Bitmap(a), second = new Bitmap(b);
+        int n = 0;
+        for (int x = 0; x < first.Width; x += 2)
+            for (int y = 0; y < first.Height; y += 2)
+                if (first.GetPixel(x, y) != second.GetPixel(x, y))
+                    n++;
+        return n;
     }
 
     [Fact]
@@ -70,7 +87,7 @@ public class PrintTests : Ui.ClosesWindows
         Assert.Single(pages);
         Assert.True(count(pages[0].Image, red) > 50);
 
-        pages = print(graph, () => Ui.Answer(() => Ui.Click(graph, "multiplePagesToolStripMenuItem_Click"), f =>
+        Func<PreviewPageInfo[]> multiplePages = () => print(graph, () => Ui.Answer(() => Ui.Click(graph, "multiplePagesToolStripMenuItem_Click"), f =>
         {
             var list = Ui.Get<CheckedListBox>(f, "clInsul");
             Assert.Equal(graph.cbInsul.Items.Cast<object>(), list.Items.Cast<object>());
@@ -78,11 +95,23 @@ public class PrintTests : Ui.ClosesWindows
             list.SetItemChecked(0, true);
             Ui.Get<Button>(f, "bOK").PerformClick();
         }));
-        Assert.Equal(2, pages.Length);
+        graph.cbInsul.SelectedIndex = 1;
+        PreviewPageInfo[] multiple = multiplePages();
+        Assert.Equal(2, multiple.Length);
         Assert.Equal(2, graph.cbInsul.SelectedIndex);
-        Assert.All(pages, p => Assert.True(count(p.Image, red) > 50));
-        // Each page holds its own insulator's curves.
-        Assert.NotEqual(count(pages[0].Image, red), count(pages[1].Image, red));
+        Assert.All(multiple, p => Assert.True(count(p.Image, red) > 50));
+        // Each page holds its own insulator's curves, titles and combo: the first is the one-page
+        // print of the first insulator.
+        Assert.NotEqual(count(multiple[0].Image, red), count(multiple[1].Image, red));
+        Assert.Equal(0, differ(pages[0].Image, multiple[0].Image));
+
+        // "Printer Setup/Preview" leaves the later pages as they were.
+        Ui.Answer(() => Ui.Click(graph, "printGraphicToolStripMenuItem_Click"),
+            f => Ui.Get<Button>(Ui.Get<PrintDialog>(f, "owner"), "accept_button").PerformClick(),
+            Ui.Cancel);
+        PreviewPageInfo[] afterPreview = multiplePages();
+        Assert.Equal(0, differ(multiple[0].Image, afterPreview[0].Image));
+        Assert.Equal(0, differ(multiple[1].Image, afterPreview[1].Image));
     }
 
     [Fact]

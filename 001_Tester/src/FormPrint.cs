@@ -25,11 +25,13 @@ namespace Tester
         {
             InitializeComponent();
             this.document = document;
-            PrintController printController = document.PrintController;
             PreviewPrintController preview = new PreviewPrintController();
             document.PrintController = preview;
             document.Print();
-            document.PrintController = printController;
+            // Mono's print dialog gives the document a controller that shows a "Printing" window
+            // over the graph window, which the graph's next pages would copy as stray pixels. The
+            // document goes back to a plain controller.
+            document.PrintController = new StandardPrintController();
             pages = preview.GetPreviewPageInfo();
             pbPage.Image = pages[0].Image;
         }

@@ -260,6 +260,7 @@ namespace Tester
             this.Load += new System.EventHandler(this.FormGraphics_Load);
             this.ResizeEnd += new System.EventHandler(this.FormGraphics_ResizeEnd);
             this.Click += new System.EventHandler(this.FormGraphics_Click);
+            this.Paint += new System.Windows.Forms.PaintEventHandler(this.bOpacity_Paint);
             this.statusStrip1.ResumeLayout(false);
             this.statusStrip1.PerformLayout();
             this.menuStrip1.ResumeLayout(false);

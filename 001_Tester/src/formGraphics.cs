@@ -437,6 +437,7 @@ namespace Tester
             if (!prnFileOK)
             {
                 lInvalid.Location = new Point(2, (int)(height - 40));
+                bg.Render();
                 context.Dispose();
                 return;
             }
@@ -655,8 +656,10 @@ namespace Tester
 
 
             bg.Render();
-            // Kept for createFormGraphicsBitmap, which copies the window pixels just rendered.
+            // Kept for createFormGraphicsBitmap, which copies the window pixels just rendered. The
+            // clip keeps its bounds to the client area, which Mono's would exceed.
             grB = this.CreateGraphics();
+            grB.SetClip(ClientRectangle);
             context.Dispose();
         }
 
@@ -798,16 +801,13 @@ namespace Tester
 
         /// <summary>
         /// Windows redraws the child controls at once with the form, and bOpacity's paint draws
-        /// the graph that the captures copy. Mono redraws only the form, so the children are
-        /// updated here too.
+        /// the graph that the captures copy. Mono redraws only the form, so the paints still
+        /// pending, the combo's inner text box among them, are let through here too.
         /// </summary>
         public override void Refresh()
         {
             base.Refresh();
-            foreach (Control control in Controls)
-            {
-                control.Update();
-            }
+            Application.DoEvents();
         }
 
         private void bOpacity_Click(object sender, EventArgs e)
@@ -816,7 +816,8 @@ namespace Tester
         }
 
         /// <summary>
-        /// The graph is drawn straight onto the window, so each repaint of this button redraws it.
+        /// The graph is drawn straight onto the window, so each repaint of this button, or of the
+        /// form under a closed popup, redraws it.
         /// </summary>
         private void bOpacity_Paint(object sender, PaintEventArgs e)
         {
