@@ -73,6 +73,12 @@ public class ReferenceTests : Ui.ClosesWindows
             + "Standard deviation: " + 0.5F.ToString("F2") + " %", Ui.Get<Label>(form, "lResult").Text);
     }
 
+    /// <summary>Fails while a reader still holds the file open.</summary>
+    static void closed(string folder, string name)
+    {
+        File.Open(Path.Combine(folder, name), FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
+    }
+
     [Fact]
     public void ReadsLongIdsAndRejectsABadLogOrNoSelection()
     {
@@ -91,10 +97,14 @@ public class ReferenceTests : Ui.ClosesWindows
         Ui.Answer(() => Ui.Click(form, "bCompute_Click"), Ui.Message(messages));
         Assert.StartsWith("Invalid LOG file format!", messages.Last());
         Assert.Empty(Ui.Get<DataGridView>(form, "dgScans").Rows.Cast<DataGridViewRow>());
+        closed(folder, "U4.PRN");
+        closed(folder, "U4.LOG");
 
         select(form, "U3.PRN");
         Ui.Click(form, "bCompute_Click");
         Assert.Equal("LINE-NAME-01 TOWER-000001 A1 01 UC", row(form, 0)[2]);
+        closed(folder, "U3.PRN");
+        closed(folder, "U3.LOG");
     }
 
     [Fact]

@@ -32,6 +32,8 @@ namespace Reference_Generator
         /// </summary>
         public static Form1.ScanInfo[] readOneFile(string file)
         {
+            StreamReader dLOGFileStreamReader = null;
+            StreamReader reader = null;
             try
             {
                 //
@@ -39,8 +41,6 @@ namespace Reference_Generator
                 //
                 string dLOGFileName = Path.ChangeExtension(file, "LOG"); //C/c? I don't want to mess this up because I don't understand it, but Path.ChangeExtension() changes, e.g. a file called "Foo" witn no extension (tehcnically the extension "" is not valid) to "Foo.LOG", just as I thought was needed for consistency. 
                
-                StreamReader dLOGFileStreamReader = null;
-                
                 if(File.Exists(dLOGFileName))
                 {
                     // The reader is only opened when a LOG file exists; without one, every scan
@@ -61,7 +61,7 @@ namespace Reference_Generator
                 Form1.ScanInfo[] scanInfo = new Form1.ScanInfo[fileHeader.scanQty];
 
                 //Read file again
-                StreamReader reader = File.OpenText(file);
+                reader = File.OpenText(file);
 
                 //Read head
                 reader.ReadLine(); reader.ReadLine();
@@ -134,6 +134,13 @@ namespace Reference_Generator
             catch (Exception x)
             {
                 throw new ApplicationException("Invalid LOG file format!" + x.ToString());
+            }
+            finally
+            {
+                if (dLOGFileStreamReader != null)
+                    dLOGFileStreamReader.Close();
+                if (reader != null)
+                    reader.Close();
             }
         }
 
