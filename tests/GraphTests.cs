@@ -124,6 +124,13 @@ public class GraphTests : Ui.ClosesWindows
             graph.Close();
         }
 
+        // A session cut inside its second block: the third insulator is invalid.
+        var cut = show(Sessions.Write(folder, "cut.PRN", "     3             2026/12/14    CTESTER\r\n\r\n   100\r\n\r\n10\r\n20\r\n30\r\n40\r\n\r\n   200\r\n\r\n50\r\n60\r\n"));
+        Assert.False(Ui.Get<Label>(cut, "lInvalid").Visible);
+        cut.cbInsul.SelectedIndex = 2;
+        Assert.True(Ui.Get<Label>(cut, "lInvalid").Visible);
+        cut.Close();
+
         // One value a line: the first half of the block is forward, the rest backward.
         var single = show(Sessions.Write(folder, "single.PRN", "     1             2026/12/14    CTESTER\r\n\r\n   100\r\n\r\n10\r\n20\r\n30\r\n40\r\n\r\n   105\r\n"));
         float[,] data = Ui.Get<float[,]>(single, "data");

@@ -137,7 +137,7 @@ namespace Tester
 						else
 							toolStripStatusLabel1.Text = "9600 bps, 8 bits, 1 stop, no parity";
                         bRevision.Enabled = bBeep.Enabled = bBaudRate.Enabled = true;
-						break;
+						return;
                     }
                     catch (System.IO.IOException)
                     {

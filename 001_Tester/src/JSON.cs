@@ -24,7 +24,7 @@ namespace Tester
         public static void appendJson(DataTemplate root, string destFile)
         {
             string baseFile = Path.GetFileNameWithoutExtension(destFile);
-            string jsonFile = baseFile + ".json";
+            string jsonFile = Path.Combine(Path.GetDirectoryName(destFile), baseFile + ".json");
             string jsonInsul;
             // A new file gets the full root object in UTF-16; later calls splice insulators into
             // the existing array.
@@ -41,7 +41,8 @@ namespace Tester
                 fs.Position = fs.Length - 12;
                 byte[] buff = new byte[12];
                 fs.Read(buff, 0, 12);
-                int idx = Encoding.Unicode.GetString(buff).LastIndexOf(']');
+                string end = Encoding.Unicode.GetString(buff);
+                int idx = end.LastIndexOf(']');
 
                 // Moves back to the ']' itself: idx chars equal 2*idx bytes, so with idx 3 the
                 // position goes back 6 bytes.
@@ -50,8 +51,9 @@ namespace Tester
                 for (int i = 0; i < nb; i++)
                 {
                     // Six bytes are the three UTF-16 chars of ",\r\n" separating each appended
-                    // element.
-                    fs.Write(Encoding.Unicode.GetBytes(",\r\n"), 0, 6);
+                    // element; an empty array gets none before its first element.
+                    if (i > 0 || end[idx - 1] != '[')
+                        fs.Write(Encoding.Unicode.GetBytes(",\r\n"), 0, 6);
                     jsonInsul = Json.toJson(root.insulators[i]);
                     byte[] buffer = Encoding.Unicode.GetBytes(jsonInsul);
                     fs.Write(buffer, 0, buffer.Length);

@@ -31,8 +31,8 @@ namespace Tester
 
         public byte readByte()
         {
-            // ReadChar decodes with the port encoding, then the result is narrowed to one byte.
-            byte b = (byte)this.ReadChar();
+            // ReadByte takes the raw byte, which no encoding changes.
+            byte b = (byte)this.ReadByte();
             return b;
         }
 

@@ -172,7 +172,7 @@ namespace Tester
             if (File.Exists(logPath)) // delete the log file if null (oneway utilty)
             {
                 string[] lines = File.ReadAllLines(logPath);
-                if (lines[0] == "0")
+                if (lines.Length > 0 && lines[0] == "0")
                 {
                     File.Delete(logPath);
                 }
@@ -354,8 +354,9 @@ namespace Tester
                         title2 = title2 + " User code: " + parser.userCode;
                         break;
                     }
-                    // skip the data block of this string
-                    while (sr.ReadLine() != "")
+                    // skip the data block of this string; at the end of the file the next tag
+                    // line is missing and the file is invalid
+                    while (!string.IsNullOrEmpty(sr.ReadLine()))
                     {
                     }
                 }
@@ -407,7 +408,8 @@ namespace Tester
             // A fresh buffer is made on each call, filled off screen, rendered at once and then
             // disposed.
             BufferedGraphicsContext context = new BufferedGraphicsContext();
-            BufferedGraphics bg = context.Allocate(this.CreateGraphics(), this.DisplayRectangle);
+            Graphics window = this.CreateGraphics();
+            BufferedGraphics bg = context.Allocate(window, this.DisplayRectangle);
             System.Drawing.Graphics g = bg.Graphics;
 
             RectangleF r = g.VisibleClipBounds;
@@ -439,6 +441,7 @@ namespace Tester
                 lInvalid.Location = new Point(2, (int)(height - 40));
                 bg.Render();
                 context.Dispose();
+                window.Dispose();
                 return;
             }
 
@@ -658,9 +661,12 @@ namespace Tester
             bg.Render();
             // Kept for createFormGraphicsBitmap, which copies the window pixels just rendered. The
             // clip keeps its bounds to the client area, which Mono's would exceed.
+            if (grB != null)
+                grB.Dispose();
             grB = this.CreateGraphics();
             grB.SetClip(ClientRectangle);
             context.Dispose();
+            window.Dispose();
         }
 
         /// <summary>
@@ -765,19 +771,19 @@ namespace Tester
             int nb = input.Length;
             float[] output = new float[nb];
             // Three padding slots on each side let the seven-tap window run at k = 0 and at k = nb
-            // - 1; the loops below fill them with values taken near each end of the scan.
+            // - 1; the loops below fill them with the first and the last sample.
             int [] inputTemp = new int[nb + 6];
             for (int i = 0; i < nb; i++)
             {
                 inputTemp[i + 3] = input[i];
             }
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < 3; i++)
             {
-                inputTemp[i] = inputTemp[4];
+                inputTemp[i] = inputTemp[3];
             }
-            for (int i = 2; i < 6; i++)
+            for (int i = 3; i < 6; i++)
             {
-                inputTemp[nb + i] = inputTemp[nb + 1];
+                inputTemp[nb + i] = inputTemp[nb + 2];
             }
             // Each tap divides its sample by 4 with integer truncation before weighting, and the
             // total is divided by 10 the same way. A flat run of 40 gives (85*10 - 76*10)/10 = 9,
@@ -906,6 +912,7 @@ namespace Tester
             // printing.
             e.Graphics.DrawImage(bmap,
             new Rectangle(0, 0, width, height));
+            bmap.Dispose();
         }
 
         private void saveGraphicToolStripMenuItem_Click(object sender, EventArgs e)
@@ -937,10 +944,15 @@ namespace Tester
                     bmap.Save(saveGraphicDialog.FileName, System.Drawing.Imaging.ImageFormat.Gif);
                 }
             }
-            catch (Exception)
+            catch (ArgumentOutOfRangeException)
             {
                 MessageBox.Show("Select an insulator");
             }
+            catch (Exception ex)
+            {
+                MessageBox.Show("The graphic could not be saved: " + ex.Message);
+            }
+            bmap.Dispose();
         }
 
         /// <summary>
@@ -969,6 +981,7 @@ namespace Tester
             // Both device contexts must be released before either Graphics is used again.
             graphic.ReleaseHdc(dc1);
             screenG.ReleaseHdc(dc2);
+            screenG.Dispose();
             return bitmap;
         }
 

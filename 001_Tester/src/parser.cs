@@ -270,14 +270,14 @@ namespace Tester
         /// </summary>
         public static float getThreshold(string fileName)
         {
-            StreamReader file = File.OpenText(fileName);
-            file.ReadLine();
-            file.ReadLine();
-            string nextLine = file.ReadLine();
-            nextLine = nextLine.Replace(',', '.');
-            float t = float.Parse(nextLine, CultureInfo.InvariantCulture);
-            file.Close();
-            return t;
+            using (StreamReader file = File.OpenText(fileName))
+            {
+                file.ReadLine();
+                file.ReadLine();
+                string nextLine = file.ReadLine();
+                nextLine = nextLine.Replace(',', '.');
+                return float.Parse(nextLine, CultureInfo.InvariantCulture);
+            }
         }
     }
 }
