@@ -663,10 +663,9 @@ namespace Tester
             // clip keeps its bounds to the client area, which Mono's would exceed.
             if (grB != null)
                 grB.Dispose();
-            grB = this.CreateGraphics();
+            grB = window;
             grB.SetClip(ClientRectangle);
             context.Dispose();
-            window.Dispose();
         }
 
         /// <summary>
