@@ -75,7 +75,6 @@ namespace Tester
             {
                 Persist.actualDirectory = Path.GetDirectoryName(fileNameFromDragDrop);
             }
-            return;
         }
 
         public FormGraphics(string fileName, int index)
@@ -94,7 +93,7 @@ namespace Tester
 
             if (prnFile != null)
             {
-                sFile.Text = prnFile.ToString();
+                sFile.Text = prnFile;
                 this.Text = Path.GetFileNameWithoutExtension(prnFile);
                 bool filtered = (FormGraphics.yScale == FormGraphics.ScaleMode.Filter);
                 this.data = getString(insulatorIndex, filtered);
@@ -292,11 +291,11 @@ namespace Tester
                         {
                             // single column: first half is forward, second half is backward
                             List<float> all = new List<float>();
-                            all.Add((float)parser.dataF);
+                            all.Add(parser.dataF);
                             while ((line = sr.ReadLine()) != "")
                             {
                                 parser.dataLine(line);
-                                all.Add((float)parser.dataF);
+                                all.Add(parser.dataF);
                             }
                             int count = all.Count;
                             int n = 0;
@@ -314,13 +313,13 @@ namespace Tester
                         }
                         else
                         {
-                            forward.Add((float)parser.dataF);
-                            backward.Add((float)parser.dataB);
+                            forward.Add(parser.dataF);
+                            backward.Add(parser.dataB);
                             while ((line = sr.ReadLine()) != "")
                             {
                                 parser.dataLine(line);
-                                forward.Add((float)parser.dataF);
-                                backward.Add((float)parser.dataB);
+                                forward.Add(parser.dataF);
+                                backward.Add(parser.dataB);
                             }
                         }
                         nb = forward.Count;
@@ -445,8 +444,8 @@ namespace Tester
                 return;
             }
 
-            Font arialBlackSmall;
-            SolidBrush arialBlackBrush;
+            Font smallFont;
+            SolidBrush blackBrush;
 
             // Vertical axis. First get min and max value of data 
             int nb = dataFB.GetLength(1);
@@ -501,10 +500,10 @@ namespace Tester
 
             StringFormat format = new StringFormat();
             format.FormatFlags = StringFormatFlags.DirectionVertical;
-            arialBlackSmall = new Font("Arial Black", 8);
-            arialBlackBrush = new SolidBrush(Color.Black);
+            smallFont = new Font("Arial Black", 8);
+            blackBrush = new SolidBrush(Color.Black);
             if (scale != ScaleMode.Filter)
-            g.DrawString("E field (kV/m)", arialBlackSmall, arialBlackBrush, 0, height / 2 - 40, format);
+            g.DrawString("E field (kV/m)", smallFont, blackBrush, 0, height / 2 - 40, format);
 
 
             float[] vertSkirt = new float[nb];
@@ -527,10 +526,10 @@ namespace Tester
             intervalInt = (intervalInt == 3 || intervalInt == 4) ? 5 : intervalInt;
             intervalInt = intervalInt == 0 ? 1 : intervalInt;
 
-            arialBlackSmall = new Font("Arial", 9);
-            arialBlackBrush = new SolidBrush(Color.Black);
+            smallFont = new Font("Arial", 9);
+            blackBrush = new SolidBrush(Color.Black);
 
-            g.DrawString(1.ToString(), arialBlackSmall, arialBlackBrush, vertSkirt[0] - 5, height - 55);
+            g.DrawString(1.ToString(), smallFont, blackBrush, vertSkirt[0] - 5, height - 55);
             // Labels go at points intervalInt, 2*intervalInt and so on. They stop before one would
             // come within drawDistance pixels of the last label, which is always drawn.
             int i = intervalInt - 1;
@@ -541,10 +540,10 @@ namespace Tester
                 {
                     break;
                 }
-                g.DrawString((i + 1).ToString(), arialBlackSmall, arialBlackBrush, vertSkirt[i] - 5, height - 55);
+                g.DrawString((i + 1).ToString(), smallFont, blackBrush, vertSkirt[i] - 5, height - 55);
                 i += intervalInt;
             }
-            g.DrawString(nb.ToString(), arialBlackSmall, arialBlackBrush, vertSkirt[nb - 1], height - 55);
+            g.DrawString(nb.ToString(), smallFont, blackBrush, vertSkirt[nb - 1], height - 55);
 
             pen = new Pen(Color.LightGray, 1);
             pen.DashStyle = DashStyle.Dash;
@@ -561,30 +560,29 @@ namespace Tester
                 else if (maxData >= 10) format2 = "##.#";
                 else format2 = "#.00";
 
-                g.DrawString((maxData.ToString(format2) + "-"), arialBlackSmall, arialBlackBrush, 25,41);
-                float minValueTemp = minValue + 0.2F;
-                g.DrawString(minValueTemp.ToString(format2), arialBlackSmall, arialBlackBrush, 25,height - 68);
+                g.DrawString((maxData.ToString(format2) + "-"), smallFont, blackBrush, 25,41);
+                g.DrawString((minValue + 0.2F).ToString(format2), smallFont, blackBrush, 25,height - 68);
 
                 // Log-scale labels interpolate in log space. The value a quarter up the log range
                 // sits three quarters of the way down the axis.
                 float midLog = (float)Math.Exp(minLog + (maxLog - minLog) * 0.5);
-                g.DrawString((midLog.ToString(format2) + "-"), arialBlackSmall, arialBlackBrush, 25, (height - 10) / 2 - 8);
+                g.DrawString((midLog.ToString(format2) + "-"), smallFont, blackBrush, 25, (height - 10) / 2 - 8);
                 float upLog = (float)Math.Exp(minLog + (maxLog - minLog) * 0.25);
-                g.DrawString((upLog.ToString(format2) + "-"), arialBlackSmall, arialBlackBrush, 25, (float)((height - 110) * 0.75 + 42));
+                g.DrawString((upLog.ToString(format2) + "-"), smallFont, blackBrush, 25, (float)((height - 110) * 0.75 + 42));
                 float downLog = (float)Math.Exp((maxLog - minLog) * 0.75 + minLog);
-                g.DrawString((downLog.ToString(format2) + "-"), arialBlackSmall, arialBlackBrush, 25, (float)((height - 110) * 0.25 + 42));
+                g.DrawString((downLog.ToString(format2) + "-"), smallFont, blackBrush, 25, (float)((height - 110) * 0.25 + 42));
             }
             else
             {
-                g.DrawString("0", arialBlackSmall, arialBlackBrush, 28, height - 68);
+                g.DrawString("0", smallFont, blackBrush, 28, height - 68);
                 
-                for (int aumm = step; aumm <= calcMax; aumm += step)
+                for (int tick = step; tick <= calcMax; tick += step)
                 {
-                    g.DrawString(aumm.ToString() + "-", arialBlackSmall, arialBlackBrush, 28, height - 69 - aumm * (height - 110) / calcMax );
+                    g.DrawString(tick.ToString() + "-", smallFont, blackBrush, 28, height - 69 - tick * (height - 110) / calcMax );
                 }
             }
-            Point[] arrowR = new Point[nb];
-            Point[] arrow2 = new Point[nb];
+            Point[] forwardPoints = new Point[nb];
+            Point[] backwardPoints = new Point[nb];
 
             // Chosen so that maxLog maps to y = 50 (top) and minLog to y = height - 60 (bottom
             // axis); this needs maxLog nonzero and different from minLog.
@@ -596,9 +594,9 @@ namespace Tester
                 {
                     float vertScale = b * logValue[0, k] + a;
                     
-                    arrowR[k] = new Point((int)vertSkirt[k], (int)vertScale);
+                    forwardPoints[k] = new Point((int)vertSkirt[k], (int)vertScale);
                     vertScale = b * logValue[1, k] + a;
-                    arrow2[k] = new Point((int)vertSkirt[k], (int)vertScale);
+                    backwardPoints[k] = new Point((int)vertSkirt[k], (int)vertScale);
 
                 }
             }
@@ -612,16 +610,16 @@ namespace Tester
                 for (int k = 0; k < nb; k++)
                 {
                     float vertScale = b * dataFB[0, k] + height - 60;
-                    arrowR[k] = new Point((int)vertSkirt[k], (int)vertScale);
+                    forwardPoints[k] = new Point((int)vertSkirt[k], (int)vertScale);
                     vertScale = b * dataFB[1, k] + height - 60;
-                    arrow2[k] = new Point((int)vertSkirt[k], (int)vertScale);
+                    backwardPoints[k] = new Point((int)vertSkirt[k], (int)vertScale);
                 }
                 
             }
 
             pen.Color = Color.Blue;
             pen.DashStyle = DashStyle.Dash;
-            g.DrawLines(pen, arrow2);
+            g.DrawLines(pen, backwardPoints);
             // C-Tester gets no second legend entry, though its second row is still drawn.
             if (device == "PTESTER" || device == "UTESTER")
             {
@@ -633,7 +631,7 @@ namespace Tester
             }
             label2.ForeColor = pen.Color;
             pen = new Pen(Color.Red, 2);
-            g.DrawLines(pen, arrowR);
+            g.DrawLines(pen, forwardPoints);
             g.DrawLine(pen, 50, 43, 100, 43);
             label1.ForeColor = pen.Color;
 
@@ -654,8 +652,8 @@ namespace Tester
 
 
             }
-            g.DrawString(title1, arialBlackSmall, arialBlackBrush, 118, 35);
-            g.DrawString(title2, arialBlackSmall, arialBlackBrush, 165, 48);
+            g.DrawString(title1, smallFont, blackBrush, 118, 35);
+            g.DrawString(title2, smallFont, blackBrush, 165, 48);
 
 
             bg.Render();
@@ -677,13 +675,11 @@ namespace Tester
         private float maxValue (float[,] val, out int step)
         {
             float max = 0;
-            float l;
             foreach (float f in val)
             {
-                l = (float)f;
-                if (max < l)
+                if (max < f)
                 {
-                    max = l;
+                    max = f;
                 }
             }
 
@@ -831,10 +827,9 @@ namespace Tester
 
         void FormGraphics_Click(object sender, EventArgs e)
         {
-            int myCount = cbInsul.Items.Count;
             // Wraps to the first entry after the last. Setting SelectedIndex already rereads and
             // redraws through cbInsul_SelectedIndexChanged.
-            cbInsul.SelectedIndex = (cbInsul.SelectedIndex + 1) % myCount;
+            cbInsul.SelectedIndex = (cbInsul.SelectedIndex + 1) % cbInsul.Items.Count;
             draw(data, yScale,treshold);
 
         }
@@ -843,8 +838,8 @@ namespace Tester
         {
             if (printDialog.ShowDialog() == DialogResult.OK)
             {
-                this.Width = 640;
-                this.Height = 480;
+                this.Width = width;
+                this.Height = height;
                 this.Refresh();
                 FormPrint F = new FormPrint(printDoc);
                 F.ShowDialog();
@@ -875,8 +870,8 @@ namespace Tester
             try
             {
 
-                this.Width = 640;
-                this.Height = 480;
+                this.Width = width;
+                this.Height = height;
                 this.Refresh();
                 printDoc.Print();
 
@@ -1012,7 +1007,7 @@ namespace Tester
                     }
                     break;
                 case (ScaleMode.Filter):
-                    yScale = ScaleMode.Log;;
+                    yScale = ScaleMode.Log;
                     lScale.Text = "Log";
                     break;
             }
