@@ -272,7 +272,6 @@ namespace Tester
 			{
 				Persist.serialBaudRate = 19200;
 				serialPort.BaudRate = 19200;
-				Persist.serialBaudRate = 19200;
 				toolStripStatusLabel1.Text = "19200 bps, 8 bits, 1 stop, no parity";
 			}
 

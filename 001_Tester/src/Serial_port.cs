@@ -32,14 +32,12 @@ namespace Tester
         public byte readByte()
         {
             // ReadByte takes the raw byte, which no encoding changes.
-            byte b = (byte)this.ReadByte();
-            return b;
+            return (byte)this.ReadByte();
         }
 
         public int readBytes(byte[] buffer, int offset, int count)
         {
-            int count1 = this.Read(buffer, offset, count);
-            return count1;
+            return this.Read(buffer, offset, count);
         }
 
         public void writeByte(byte b)
