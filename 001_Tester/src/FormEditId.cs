@@ -24,7 +24,7 @@ namespace Tester
         private System.Windows.Forms.DataGridViewTextBoxColumn tower;
         private System.Windows.Forms.DataGridViewTextBoxColumn phase;
         private System.Windows.Forms.DataGridViewTextBoxColumn insulator;
-        private System.Windows.Forms.DataGridViewTextBoxColumn nbOfInsul;
+        private System.Windows.Forms.DataGridViewTextBoxColumn userCode;
 
         protected override void Dispose(bool disposing)
         {
@@ -55,7 +55,7 @@ namespace Tester
             this.tower = new System.Windows.Forms.DataGridViewTextBoxColumn();
             this.phase = new System.Windows.Forms.DataGridViewTextBoxColumn();
             this.insulator = new System.Windows.Forms.DataGridViewTextBoxColumn();
-            this.nbOfInsul = new System.Windows.Forms.DataGridViewTextBoxColumn();
+            this.userCode = new System.Windows.Forms.DataGridViewTextBoxColumn();
             this.statusStrip1.SuspendLayout();
             ((System.ComponentModel.ISupportInitialize)(this.dgId)).BeginInit();
             this.SuspendLayout();
@@ -123,7 +123,7 @@ namespace Tester
             this.tower,
             this.phase,
             this.insulator,
-            this.nbOfInsul});
+            this.userCode});
             this.dgId.Location = new System.Drawing.Point(0, 0);
             this.dgId.Margin = new System.Windows.Forms.Padding(4);
             this.dgId.Name = "dgId";
@@ -206,16 +206,16 @@ namespace Tester
             this.insulator.Resizable = System.Windows.Forms.DataGridViewTriState.False;
             this.insulator.Width = 80;
             // 
-            // nbOfInsul
+            // userCode
             // 
             dataGridViewCellStyle5.Alignment = System.Windows.Forms.DataGridViewContentAlignment.MiddleCenter;
-            this.nbOfInsul.DefaultCellStyle = dataGridViewCellStyle5;
-            this.nbOfInsul.HeaderText = "User Code";
-            this.nbOfInsul.MaxInputLength = 2;
-            this.nbOfInsul.Name = "nbOfInsul";
-            this.nbOfInsul.Resizable = System.Windows.Forms.DataGridViewTriState.False;
-            this.nbOfInsul.ToolTipText = "Two characters user code";
-            this.nbOfInsul.Width = 45;
+            this.userCode.DefaultCellStyle = dataGridViewCellStyle5;
+            this.userCode.HeaderText = "User Code";
+            this.userCode.MaxInputLength = 2;
+            this.userCode.Name = "userCode";
+            this.userCode.Resizable = System.Windows.Forms.DataGridViewTriState.False;
+            this.userCode.ToolTipText = "Two characters user code";
+            this.userCode.Width = 45;
             // 
             // FormEditId
             // 
@@ -271,19 +271,19 @@ namespace Tester
             do
             {
                 String ligne = sridid.ReadLine();
-                int ok = Parser.checkLineFormat(ligne);
-                if (ok == -1) 
+                int format = Parser.checkLineFormat(ligne);
+                if (format == -1) 
                 {
                     sridid.Close();
                     MessageBox.Show("Invalid file format!");
                     return;
                 }
-                else if (ok == 0)
+                else if (format == 0)
                 {
                     sridid.Close();
                     return;
                 }
-                string[] s = Parser.get1Row4Datagrid(ligne, ok);
+                string[] s = Parser.get1Row4Datagrid(ligne, format);
                 dgId.Rows.Add(s);
             } while (sridid.EndOfStream != true);
             sridid.Close();
@@ -327,13 +327,13 @@ namespace Tester
                 ligneFin = 0;
             else
                 ligneFin = dgId.Rows.Count - 2;
-            DataGridViewCellCollection lspl = dgId.Rows[ligneFin].Cells;
-            string[] rengage = new string[5];
+            DataGridViewCellCollection lastCells = dgId.Rows[ligneFin].Cells;
+            string[] rowCopy = new string[5];
             for(int i=0; i<5; i++)
             {
-                rengage[i] = (string)lspl[i].Value;
+                rowCopy[i] = (string)lastCells[i].Value;
             }
-            dgId.Rows.Add(rengage);
+            dgId.Rows.Add(rowCopy);
         }
 
         private void bClose_Click(object sender, EventArgs e)
@@ -344,7 +344,7 @@ namespace Tester
                     false, Encoding.Unicode);
                 for (int l = 0; l < dgId.Rows.Count -1; l++)
                 {
-                    DataGridViewCellCollection spl =
+                    DataGridViewCellCollection cells =
                     dgId.Rows[l].Cells;
                     string[] sortie = new string[6];
                     // Right-aligned widths of 12, 13, 3, 3 and 3. Each field after the first gains
@@ -353,7 +353,7 @@ namespace Tester
                     int[] widthChar = {12,13,3,3,3};
                     for (int c = 0; c < 5; c++)
                     {
-                        String cellValue = (string)spl[c].Value;
+                        String cellValue = (string)cells[c].Value;
                         if (cellValue == null)
                             cellValue = "";
                         sortie[c] = cellValue.Trim().PadLeft(widthChar[c]);
