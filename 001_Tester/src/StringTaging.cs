@@ -7,7 +7,7 @@ namespace Tester
 		/// <summary>
 		/// Threshold in tag units: a closest distance above 4 gives no match.
 		/// </summary>
-		const int ONE_MINUTE=4;
+		const int MAX_TAG_DISTANCE=4;
 		
 		StreamReader data;
 		StreamReader log ;
@@ -91,7 +91,7 @@ namespace Tester
 				min = Math.Abs(tags[i]-tag);
 			}
 			
-			if (min > ONE_MINUTE){
+			if (min > MAX_TAG_DISTANCE){
 				return null;
 			}
 			return logs[i-1];
