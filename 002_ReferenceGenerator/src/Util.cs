@@ -4,13 +4,11 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.IO;
-using Reference_Generator;
 
 namespace Reference_Generator
 {
     class Util
     {
-        #region Delegates
         /// <summary>
         /// The first line of the file holds space-separated fields: scan count, date and tester
         /// type. Any missing field throws.
@@ -234,10 +232,10 @@ namespace Reference_Generator
 
             // The larger peak of the two curves is used so that the norm does not depend on which
             // scan was scaled.
-            float dividend = maxTestedInfo > maxScaledInfo ? maxTestedInfo : maxScaledInfo; //Same as Math.Max(maxTestedInfo, maxScaledInfo);
+            float peak = maxTestedInfo > maxScaledInfo ? maxTestedInfo : maxScaledInfo; //Same as Math.Max(maxTestedInfo, maxScaledInfo);
 
             //Compute norm
-            var divisor = dividend * curFileInfo.Count();
+            var divisor = peak * curFileInfo.Count();
 
             return diff[minScaleFactorIndex] / divisor; 
         }
@@ -247,7 +245,7 @@ namespace Reference_Generator
             // n must be greater than zero, otherwise the average divides by zero.
             int n = scans.Length;
 
-            float admIndex = 0.0f;
+            float scoreSum = 0.0f;
             float maxDiff = 0.0f;
             // If every score is zero or NaN, maxIndex stays 0 and maxDiff stays 0.
             maxIndex = 0;
@@ -261,7 +259,7 @@ namespace Reference_Generator
                 var thisScore = computeDiff(scans, i, j, out scale);
                 scanScore[j] = thisScore;
 
-                admIndex += thisScore;
+                scoreSum += thisScore;
 
                 if (thisScore > maxDiff)
                 {
@@ -274,7 +272,7 @@ namespace Reference_Generator
             }
 
             //average deviation of all scans, compared to scan i
-            float avg = admIndex / n;
+            float avg = scoreSum / n;
             // Returned values are percentages, which is why they are multiplied by 100. The raw
             // avg is kept for the standard-deviation loop, which works on unscaled scores.
             average = avg * 100.0f;
@@ -357,7 +355,6 @@ namespace Reference_Generator
         }
 
         public static Func<string, string, string> genRefFileName = (filePRN, scanNb) => Path.GetFileNameWithoutExtension(filePRN) + '-' + scanNb + ".REF";
-        #endregion
     }
 
     public class Header
