@@ -14,7 +14,7 @@ public class GraphTests : Ui.ClosesWindows
         return Sessions.Prn(folder, "P.PRN", "PTESTER", 20, 36000, 36061, 36120);
     }
 
-    static FormGraphics show(string prn)
+    internal static FormGraphics show(string prn)
     {
         var graph = new FormGraphics(prn);
         graph.Show();

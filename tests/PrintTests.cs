@@ -13,10 +13,7 @@ public class PrintTests : Ui.ClosesWindows
     {
         folder = Ui.NewFolder();
         Sessions.Log(folder, "P.LOG", "  100 LINE TOWR A 01 UC.", "  200 L002 T002 B 02 U2.", "  300 L003 T003 C 03 U3.");
-        var graph = new FormGraphics(Sessions.Prn(folder, "P.PRN", "PTESTER", 20, 100, 200, 300));
-        graph.Show();
-        Application.DoEvents();
-        return graph;
+        return GraphTests.show(Sessions.Prn(folder, "P.PRN", "PTESTER", 20, 100, 200, 300));
     }
 
     static int count(Image image, Func<Color, bool> colour)
